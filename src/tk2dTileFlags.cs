@@ -1,0 +1,12 @@
+using UnityEngine;
+using System;
+
+using tk2dRuntime.TileMap;
+
+[Flags]
+public enum tk2dTileFlags {
+    None = 0,
+    FlipX = 1 << 24,
+    FlipY = 1 << 25,
+    Rot90 = 1 << 26,
+}
