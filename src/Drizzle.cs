@@ -9,8 +9,7 @@ public class Drizzle : Weather {
 		ParticleSystem[] systems = GetComponentsInChildren<ParticleSystem>();
 		foreach (ParticleSystem system in systems) {
 			system.enableEmission = false;
-			// Only the first 100 particles are read; any beyond keep their full lifetime.
-			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[100];
+			ParticleSystem.Particle[] particles = new ParticleSystem.Particle[system.particleCount];
 			int count = system.GetParticles(particles);
 			for (int i=0; i<count; i++) {
 				// Caps remaining lifetime at 2 s so the existing drizzle dies out quickly.

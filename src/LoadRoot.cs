@@ -40,9 +40,9 @@ public class LoadRoot : MonoBehaviour {
   IEnumerator coHideLoadPlane(LoadRoot other) {
     // hold up in the loading screen for a bit if load was very fast
     double displayDuration = 5;
-    // loadTime is fixed at 0, so when the loading sprite is active the wait is always the full 5
-    // seconds.
-    double loadTime = 0;
+    // The load took loadTime seconds of the clock that startLoadTime was read from, so while the
+    // loading sprite is active the screen stays up 5 seconds less that.
+    double loadTime = DateTime.Now.TimeOfDay.TotalSeconds - Globals.startLoadTime;
     if (loadTime < displayDuration && other.loadSprite != null && other.loadSprite.gameObject.activeInHierarchy) {
       yield return new WaitForSeconds((float)(displayDuration - loadTime));
     }

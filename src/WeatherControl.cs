@@ -308,6 +308,7 @@ public class WeatherControl : MonoBehaviour {
 					if (firstWeath["id"] != null)
 						code = firstWeath["id"].AsInt;
 					if (firstWeath["description"] != null) {
+						weather = firstWeath["description"].Value;
 					}
 				}
 			}

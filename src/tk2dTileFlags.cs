@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 
-using tk2dRuntime.TileMap;
-
 [Flags]
 public enum tk2dTileFlags {
     None = 0,
