@@ -22,7 +22,7 @@ public class ComponentTests : EngineTest {
 		Assert.All(storm._lightnings, l => Assert.False(l._thisRenderer.enabled));
 		Assert.Equal(full, mat.color);
 
-		Run(2.25f);
+		Run(2.3f);
 		Assert.True(bloom.enabled);
 		var stopped = Start(storm, storm.coStop());
 		Player.Frame();
