@@ -5,10 +5,9 @@ using System.Collections;
 public static class Globals {
 	
 	/// <summary>
-	/// Wall-clock seconds of the day at which the last scene load began; LoadRoot uses it to tell
-	/// how long the load took.
+	/// UTC time at which the last scene load began; LoadRoot uses it to tell how long the load took.
 	/// </summary>
-	public static double startLoadTime;
+	public static DateTime startLoadTime;
 	
 	/// <summary>
 	/// Sets the eased value between start and end each frame by Time.deltaTime, and ends on end.

@@ -40,9 +40,9 @@ public class LoadRoot : MonoBehaviour {
   IEnumerator coHideLoadPlane(LoadRoot other) {
     // hold up in the loading screen for a bit if load was very fast
     double displayDuration = 5;
-    // The load took loadTime seconds of the clock that startLoadTime was read from, so while the
-    // loading sprite is active the screen stays up 5 seconds less that.
-    double loadTime = DateTime.Now.TimeOfDay.TotalSeconds - Globals.startLoadTime;
+    // The load took loadTime seconds since startLoadTime, so while the loading sprite is active the
+    // screen stays up 5 seconds less that.
+    double loadTime = (DateTime.UtcNow - Globals.startLoadTime).TotalSeconds;
     if (loadTime < displayDuration && other.loadSprite != null && other.loadSprite.gameObject.activeInHierarchy) {
       yield return new WaitForSeconds((float)(displayDuration - loadTime));
     }
@@ -117,7 +117,7 @@ public class LoadRoot : MonoBehaviour {
     // Two extra frames let the fully black plane render before the blocking load begins.
     yield return 0;
     yield return 0;
-    Globals.startLoadTime = DateTime.Now.TimeOfDay.TotalSeconds;
+    Globals.startLoadTime = DateTime.UtcNow;
     // Kept alive across the load so the next scene's Start can find it through instance_ and fade
     // it away.
     DontDestroyOnLoad(gameObject);

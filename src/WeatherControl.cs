@@ -83,7 +83,7 @@ public class WeatherControl : MonoBehaviour {
 		Weather weatherObj = weather.GetComponentInChildren<Weather>();
 		if (weatherObj != null)
 			yield return StartCoroutine(weatherObj.coStop());
-		Destroy(weatherObj.gameObject);
+		Destroy(weather);
 	}
 	
 	void ChangeWeather(WeatherStyle style) {
@@ -404,6 +404,7 @@ public class WeatherControl : MonoBehaviour {
 					u.AnchorOffsetPixels = t;
 				});
 			}, Globals.easeOutCubic));
+			yield return co3;
 			
 			System.Array.ForEach(slides, delegate(Slide t) {
                 t.enabled = true;

@@ -4,7 +4,7 @@ public struct tk2dUITouch {
 	/// <summary>
 	/// Builds a touch from raw values, for input that has no Unity Touch, such as the mouse.
 	/// </summary>
-	public tk2dUITouch(TouchPhase _phase, int _fingerId, Vector2 _position, Vector2 _deltaPosition, float _deltaTime)
+	public tk2dUITouch(TouchPhase _phase, int _fingerId, Vector2 _position, Vector2 _deltaPosition, float _deltaTime) : this()
 	{
 		phase = _phase;
 		fingerId = _fingerId;
@@ -16,7 +16,7 @@ public struct tk2dUITouch {
 	/// <summary>
 	/// Copies a Unity Touch field by field; Touch is a struct, so this is a snapshot.
 	/// </summary>
-	public tk2dUITouch (Touch touch)
+	public tk2dUITouch (Touch touch) : this()
 	{
 		this.phase = touch.phase;
 		this.fingerId = touch.fingerId;

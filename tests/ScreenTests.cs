@@ -102,6 +102,7 @@ public class ScreenTests : EngineTest {
 
 	[Fact]
 	public void Job4_ATapOnAStyleButtonSwitchesToIt() {
+		Player.AddPrefab("meteo/Clear", () => new GameObject("Clear"));
 		OpenMain();
 		Program.Tap(400, 80);
 		Assert.Equal(800, control.currentWeatherStyle.min);
@@ -113,6 +114,9 @@ public class ScreenTests : EngineTest {
 		Assert.Equal(801, control.currentWeatherStyle.min);
 		Assert.Equal("breeze", control.audio.clip.name);
 		Assert.Same(clear, control.root.Cast<Transform>().Single());
+		Program.Tap(80, 80);
+		Run(0.1f);
+		Assert.Equal(new[] { "Storm(Clone) z5", "Drizzle(Clone) z5" }, Effects());
 	}
 
 	[Fact]
