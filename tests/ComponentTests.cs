@@ -6,7 +6,7 @@ using Xunit;
 
 public class ComponentTests : EngineTest {
 	[Fact]
-	public void Job7_StormFlashesEveryThreeSecondsAndStopsAfterTheFlash() {
+	public void StormFlashesEveryThreeSecondsAndStopsAfterTheFlash() {
 		var bloom = new GameObject("Camera").AddComponent<FastBloom>();
 		var storm = Spawn("meteo/Storm").GetComponent<Storm>();
 		var mat = storm.renderer.material;
@@ -36,7 +36,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job8_LightningBoltGrowsFromStartWidthAndFlashes() {
+	public void LightningBoltGrowsFromStartWidthAndFlashes() {
 		var go = new GameObject("Bolt");
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>();
@@ -60,7 +60,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job9_LightningIsANineSliceMesh() {
+	public void LightningIsANineSliceMesh() {
 		var go = new GameObject("Lightning");
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<Lightning>();
@@ -74,7 +74,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job10_WeatherStopEndsEmissionWindAndEveryParticle() {
+	public void WeatherStopEndsEmissionWindAndEveryParticle() {
 		var drizzle = Spawn("meteo/Drizzle").GetComponent<Drizzle>();
 		Run(3);
 		var rain = drizzle.GetComponentInChildren<ParticleSystem>();
@@ -98,7 +98,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job11_WindSwingsWhileEnabled() {
+	public void WindSwingsWhileEnabled() {
 		var wind = new GameObject("Wind").AddComponent<AnimateWind>();
 		var angles = new HashSet<float>();
 		for (int i = 0; i < 600; i++) {
@@ -115,7 +115,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job12_SpringSettlesOnTargetWithinItsClamps() {
+	public void SpringSettlesOnTargetWithinItsClamps() {
 		var go = new GameObject("Spring");
 		go.transform.localPosition = new Vector3(0, 0, 3);
 		var spring = go.AddComponent<MassSpring>();
@@ -136,7 +136,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job15_UITimeIgnoresTimeScaleAndCapsPausedFrames() {
+	public void UITimeIgnoresTimeScaleAndCapsPausedFrames() {
 		tk2dUITime.Init();
 		Assert.Equal(Time.maximumDeltaTime, tk2dUITime.deltaTime);
 		Time.timeScale = 0.5f;
@@ -153,7 +153,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job16_UIAnimatorPlaysWhilePaused() {
+	public void UIAnimatorPlaysWhilePaused() {
 		var ui = new GameObject("UI").AddComponent<tk2dUISpriteAnimator>();
 		var plain = new GameObject("Plain").AddComponent<tk2dSpriteAnimator>();
 		ui.clipFrames = plain.clipFrames = 100;
@@ -165,7 +165,7 @@ public class ComponentTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job17_TouchFromRawValuesOrATouch() {
+	public void TouchFromRawValuesOrATouch() {
 		var touch = new Touch { phase = TouchPhase.Moved, fingerId = 2, position = new Vector2(10, 20), deltaPosition = new Vector2(1.5f, 0), deltaTime = 0.25f };
 		var raw = new tk2dUITouch(TouchPhase.Moved, 2, new Vector2(10, 20), new Vector2(1.5f, 0), 0.25f);
 		Assert.Equal("Moved,2,(10.0, 20.0),(1.5, 0.0),0.25", raw.ToString());

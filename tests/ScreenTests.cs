@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// The jobs of the example's main and movie scenes, against the weather stand-in.
+/// The example's main and movie scenes, against the weather stand-in.
 public class ScreenTests : EngineTest {
 	WeatherControl control;
 
@@ -28,7 +28,7 @@ public class ScreenTests : EngineTest {
 	static void SetLocation(string fix) { System.Environment.SetEnvironmentVariable("LOCATION", fix); }
 
 	[Fact]
-	public void Job1_WithoutAFixMalakoffIsAskedAndItsStyleShown() {
+	public void WithoutAFixMalakoffIsAskedAndItsStyleShown() {
 		OpenMain();
 		Assert.Contains("weather code:211 (thunderstorm) temp:17.6 clouds:90", log.ToString());
 		Assert.Equal(new[] { "Storm(Clone) z5", "Drizzle(Clone) z5" }, Effects());
@@ -37,7 +37,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job1_AFixAsksTheNearestPlaceAndRefreshesAMinuteAfter() {
+	public void AFixAsksTheNearestPlaceAndRefreshesAMinuteAfter() {
 		SetLocation("51.4,-0.2");
 		OpenMain();
 		Assert.Contains("Flurry location 51.4,-0.2", log.ToString());
@@ -53,7 +53,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job1_NoWeatherServerGivesCode800AndCloudiness50() {
+	public void NoWeatherServerGivesCode800AndCloudiness50() {
 		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:1");
 		OpenMain();
 		Assert.Contains("can't contact weather server", log.ToString());
@@ -62,7 +62,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job2_ANewCloudBandSlidesInAndTheSameBandStays() {
+	public void ANewCloudBandSlidesInAndTheSameBandStays() {
 		OpenMain();
 		var overcast = control.cloudRoot.GetComponentInChildren<tk2dCameraAnchor>();
 		Assert.Equal(Camera.main, overcast.AnchorCamera);
@@ -87,7 +87,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job3_TemperatureIsRoundedAndRefreshedAlone() {
+	public void TemperatureIsRoundedAndRefreshedAlone() {
 		OpenMain();
 		Assert.Equal("18", control.temperatureText.text);
 		SetLocation("60,10");
@@ -101,7 +101,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job4_ATapOnAStyleButtonSwitchesToIt() {
+	public void ATapOnAStyleButtonSwitchesToIt() {
 		Player.AddPrefab("meteo/Clear", () => new GameObject("Clear"));
 		OpenMain();
 		Program.Tap(400, 80);
@@ -120,7 +120,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job5_ShutDownStopsEverythingForGood() {
+	public void ShutDownStopsEverythingForGood() {
 		OpenMain();
 		Run(2);
 		control.ShutDown();
@@ -133,7 +133,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job6_TheEditorSortsStylesByMinAndCloudsByPercent() {
+	public void TheEditorSortsStylesByMinAndCloudsByPercent() {
 		Application.isPlaying = false;
 		var go = new GameObject("WeatherControl");
 		go.SetActive(false);
@@ -146,7 +146,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job13_HelpSlidesInAndOutAndReopensOnPage6AfterTheMovie() {
+	public void HelpSlidesInAndOutAndReopensOnPage6AfterTheMovie() {
 		OpenMain();
 		var help = (Help)Object.FindObjectOfType(typeof(Help));
 		var panel = help.GetComponentsInChildren<tk2dCameraAnchor>(true)[0];
@@ -182,7 +182,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job14_FadesAndASceneLoadThatFadesTheOldLoaderOut() {
+	public void FadesAndASceneLoadThatFadesTheOldLoaderOut() {
 		OpenMain();
 		var first = LoadRoot.instance;
 		var plane = first.loadPlane.renderer.material;
@@ -213,7 +213,7 @@ public class ScreenTests : EngineTest {
 	}
 
 	[Fact]
-	public void Job14_TheLoadingScreenHoldsFiveSecondsLessTheLoadTime() {
+	public void TheLoadingScreenHoldsFiveSecondsLessTheLoadTime() {
 		Player.AddScene("slowMovie", () => {
 			Thread.Sleep(1500);
 			Application.LoadLevel("movieScene");
