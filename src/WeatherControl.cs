@@ -243,11 +243,11 @@ public class WeatherControl : MonoBehaviour {
 		Input.location.Start();
 		print("starting location");
 		
-		float timout = 10f;
+		float timeout = 10f;
 		// Waits at most about 10 seconds of frame time for the location service to leave
 		// Initializing.
-		while (Input.location.status == LocationServiceStatus.Initializing && timout > 0f) {
-			timout -= Time.deltaTime;
+		while (Input.location.status == LocationServiceStatus.Initializing && timeout > 0f) {
+			timeout -= Time.deltaTime;
 			yield return 0;
 		}
 		
