@@ -12,7 +12,7 @@ public class LightningGenerator : MonoBehaviour {
 	
 	int count = 50;
 	
-	List<Branch> extends = new List<Branch>();
+	List<Branch> branches = new List<Branch>();
 	
 	/// <summary>
 	/// A struct, so Build copies each branch out of the list and must write it back.
@@ -80,16 +80,16 @@ public class LightningGenerator : MonoBehaviour {
 		first.angle = -90f*Mathf.PI/180f;
 		first.count = count;
 		
-		extends.Clear();
-		extends.Add(first);
+		branches.Clear();
+		branches.Add(first);
 		bool ok = true;
 		
 		while (ok) {
 			ok = false;
-			// extends.Count is re-read each pass, so branches added in a pass also grow in that
+			// branches.Count is re-read each pass, so branches added in a pass also grow in that
 			// pass. Building ends when every count is zero.
-			for (int i=0; i<extends.Count; i++) {
-				Branch b = extends[i];
+			for (int i=0; i<branches.Count; i++) {
+				Branch b = branches[i];
 				if (b.count == 0) { continue; }
 				
 				b.count--;
@@ -121,16 +121,16 @@ public class LightningGenerator : MonoBehaviour {
 					b1.startDistance = b.distance;
 					b1.distance = b.distance;
 					b.cptBeforeBranch = Random.Range(5,10);
-					extends.Add(b1);
+					branches.Add(b1);
 				}
 				 
 				// Writes the modified copy back, since Branch is a value type.
-				extends[i] = b;
+				branches[i] = b;
 			}
 		}
 
 		int totVerts = 0;
-		foreach (Branch b in extends) {
+		foreach (Branch b in branches) {
 			totVerts += b.points.Count;
 		}
 		
@@ -140,12 +140,12 @@ public class LightningGenerator : MonoBehaviour {
 		Vector2[] uvs2 = new Vector2[totVerts*2];
 		
 		// Each branch has points-1 segments, with 6 indices per segment.
-		int[] tris = new int[(totVerts-extends.Count)*6];
+		int[] tris = new int[(totVerts-branches.Count)*6];
 		
 		int k = 0;
 		int k1 = 0;
-		for (int q=0; q<extends.Count; q++) {
-			Branch b = extends[q];
+		for (int q=0; q<branches.Count; q++) {
+			Branch b = branches[q];
 			
 			if (b.points.Count < 2) {
 				continue;
